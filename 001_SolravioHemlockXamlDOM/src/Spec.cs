@@ -25,9 +25,9 @@ namespace Solravio.Hemlock.XamlDOM
 						System.CodeDom.CodeCompileUnit ccu);
 						
 		/// <summary>
-		/// Static, so every construction overwrites it with the most recently built handler's type.
+		/// This handler's runtime type, whose properties SetProperty sets.
 		/// </summary>
-		private static Type type       = null;
+		private Type type              = null;
 		private static Hashtable props = null;
 		/// <summary>
 		/// Shared cache of TypeConverters keyed by target type, filled lazily by ConvertFrom.

@@ -99,7 +99,7 @@ namespace Solravio.Hemlock.XamlDOM
 			{
 				index = fileName.IndexOf( '.' );
 				
-				// A leading dot (index 0) is kept, so ".a b" becomes "_a_b" and not an empty name.
+				// A leading dot (index 0) is kept, so ".a b" becomes ".a_b" and not an empty name.
 				if( index > 0 ) fileName = fileName.Split( '.' )[ 0 ];
 				className = fileName.Replace( ' ', '_' );
 			}

@@ -64,15 +64,14 @@ namespace Solravio.Hemlock.XamlDOM
 		private XamlNode parent;
 		
 		/// <summary>
-		/// The given node becomes Parent of every child added through Add.
+		/// The given node becomes Parent of every child placed through Add, Insert or the indexer.
 		/// </summary>
 		public XamlNodeCollection( XamlNode p ) { parent = p; }
 		
 		public XamlNode this[ int index ]
 		{
 			get { return (XamlNode)List[ index ]; }
-			// The indexer setter and Insert do not set Parent, unlike Add.
-			set { List[ index ] = value; }
+			set { value.Parent = parent; List[ index ] = value; }
 		}
 		
 		public int Add( XamlNode value )
@@ -88,6 +87,7 @@ namespace Solravio.Hemlock.XamlDOM
 
 		public void Insert( int index, XamlNode value )
 		{
+			value.Parent = parent;
 			List.Insert( index, value );
 		}
 		
@@ -104,7 +104,7 @@ namespace Solravio.Hemlock.XamlDOM
 		public void Remove( XamlNode value )
 		{
 			List.Remove( value );
-			// Parent is cleared even when value was not in the list.
+			// A value that is not in the list throws ArgumentException before Parent is cleared.
 			value.Parent = null;
 		}
 		

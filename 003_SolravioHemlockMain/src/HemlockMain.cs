@@ -41,8 +41,8 @@ namespace Solravio.Hemlock.Main
 				xamdoc = XamlPE.Engine.Parse(xamlFile);
 				CompilerResults cr = XamlXF.XamlTransformer.Transform(xamdoc, args[0], ".\\");
 				Assembly ourasm;
-				// A nonzero native return value means compilation failed; the errors are printed
-				// and nothing is run.
+				// A nonzero native return value means compilation failed; the errors are printed,
+				// nothing is run and the exit code is 1.
 				if(cr.NativeCompilerReturnValue == 0)
 				{
 					ourasm = cr.CompiledAssembly;
@@ -62,7 +62,7 @@ namespace Solravio.Hemlock.Main
 					{
 						Console.WriteLine(ce.ToString());
 					}
-					return;
+					Environment.Exit(1);
 				}
 			}
 			catch(TargetParameterCountException)
