@@ -147,13 +147,15 @@ namespace Solravio.Hemlock.XamlXF
 		{
 			Hashtable attributes = node.Attributes;
 			if( node.Content != null ) attributes[ "Text" ] = node.Content;
+			EventDescriptorCollection events = TypeDescriptor.GetEvents( type );
+			PropertyDescriptorCollection props = TypeDescriptor.GetProperties( type );
 
 			foreach( DictionaryEntry entry in attributes )
 			{
 				string name = (string)entry.Key;
 				CodeExpression value = new CodePrimitiveExpression( entry.Value );
-				EventDescriptor ev = TypeDescriptor.GetEvents( type )[ name ];
-				PropertyDescriptor prop = TypeDescriptor.GetProperties( type )[ name ];
+				EventDescriptor ev = events[ name ];
+				PropertyDescriptor prop = props[ name ];
 
 				if( ev != null )
 					init.Statements.Add( new CodeAttachEventStatement( target, name,
