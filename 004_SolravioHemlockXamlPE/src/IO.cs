@@ -309,12 +309,9 @@ namespace Solravio.Hemlock.XamlPE
                 } while (reader.Read());
 
                 // resultDocument stays null when no ordinary element was read.
-                if (specs != null) resultDocument.Specifications = specs;
+                if (specs != null && resultDocument != null) resultDocument.Specifications = specs;
                 
                 reader.Close();
-                // The caller's reader is closed as well; Parse(FileInfo) relies on this to release
-                // the file.
-                stream.Close();
 
                 return resultDocument;
             }
@@ -325,6 +322,12 @@ namespace Solravio.Hemlock.XamlPE
             catch (IOException ioe)
             {
                 throw new XamlFileException(ioe);
+            }
+            finally
+            {
+                // The caller's reader is closed as well, on errors too; Parse(FileInfo) relies on
+                // this to release the file.
+                if (stream != null) stream.Close();
             }
         }
 

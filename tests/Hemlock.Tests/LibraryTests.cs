@@ -163,5 +163,9 @@ public class XamlDOMTests
 		string code = Generate( e );
 		Assert.Contains( "void Shout(object p1, System.EventArgs p2)", code );
 		Assert.Contains( "p1 = null;", code );
+
+		// A delegate of another library, as hemlock has it loaded for the form's controls.
+		e.DelegateType = typeof( System.Windows.Forms.MouseEventHandler ).FullName;
+		Assert.Contains( "void Shout(object p1, System.Windows.Forms.MouseEventArgs p2)", Generate( e ) );
 	}
 }

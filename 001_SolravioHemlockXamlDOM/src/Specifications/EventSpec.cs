@@ -28,8 +28,8 @@ namespace Solravio.Hemlock.XamlDOM.Specifications
 		{
 			CodeMemberMethod cm = new CodeMemberMethod();
 			CodeParameterDeclarationExpressionCollection col = cm.Parameters;
-			// Type.GetType needs an assembly-qualified name unless the delegate type lives in
-			// mscorlib or this assembly.
+			// A name that is not assembly-qualified is looked up in mscorlib, this assembly and then
+			// the assemblies already loaded, such as System.Windows.Forms.
 			Type type = GetType( delegateType );
 			
 			cm.Name = name;
@@ -62,6 +62,9 @@ namespace Solravio.Hemlock.XamlDOM.Specifications
 		{
 			Type ret    = Type.GetType( type );
 			
+			if( ret == null )
+				foreach( Assembly a in AppDomain.CurrentDomain.GetAssemblies() )
+					if( ( ret = a.GetType( type ) ) != null ) break;
 			return ret;
 		}
 		
