@@ -17,7 +17,7 @@ public class MyForm : System.Windows.Forms.Form, INeedEngine {
   private System.Windows.Forms.Button button3;
   private System.ComponentModel.IContainer components;
   private string WhatsInLabel {
-    get { string tmp5 = lbl.Text; return tmp5; }
+    get { return lbl.Text; }
     set { lbl.Text = value; }
   }
   public static void Main() {
@@ -128,7 +128,7 @@ public class MyForm : System.Windows.Forms.Form, INeedEngine {
   protected override void Dispose(bool disposing) {
       // The container is created in InitializeComponent, so it is null if Dispose runs before
       // that; disposing it releases the tooltip registered with it.
-      if (disposing && !(((System.Object)(this.components)) == ((System.Object)(null)))) {
+      if (disposing && this.components != null) {
           this.components.Dispose();
       }
     base.Dispose(disposing);

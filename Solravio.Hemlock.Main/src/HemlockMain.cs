@@ -35,7 +35,7 @@ namespace Solravio.Hemlock.Main
 			}
 
 			XamlDOM.XamlDocument xamdoc = null;
-			string cd = null;
+			string assemblyPath = null;
 			try
 			{
 				xamdoc = XamlPE.Engine.Parse(xamlFile);
@@ -46,19 +46,17 @@ namespace Solravio.Hemlock.Main
 				if(cr.NativeCompilerReturnValue == 0)
 				{
 					ourasm = cr.CompiledAssembly;
-					cd = cr.PathToAssembly;
+					assemblyPath = cr.PathToAssembly;
 					if(ourasm.EntryPoint != null)
 					{
 						MethodInfo mi = ourasm.EntryPoint;
-						object[] o = new object[0];
-						mi.Invoke(null, o);
+						mi.Invoke(null, new object[0]);
 					}
 				}
 				else
 				{
-					CompilerErrorCollection ecoll = cr.Errors;
 					Console.WriteLine("Error !!"); 
-					foreach(CompilerError ce in ecoll)
+					foreach(CompilerError ce in cr.Errors)
 					{
 						Console.WriteLine(ce.ToString());
 					}
@@ -69,9 +67,9 @@ namespace Solravio.Hemlock.Main
 			{
 				// Reached when the entry point declares parameters (such as string[] args) and the
 				// empty array does not match them; the compiled file is then started as its own
-				// process instead. cd is set before Invoke, so it holds the assembly path here.
+				// process instead. assemblyPath is set before Invoke, so it is filled here.
 				Process proc = new Process();
-				proc.StartInfo.FileName = cd;
+				proc.StartInfo.FileName = assemblyPath;
 				proc.StartInfo.UseShellExecute = false;
 				proc.Start();
 				Environment.Exit(0);

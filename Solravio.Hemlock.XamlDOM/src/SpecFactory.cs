@@ -109,7 +109,7 @@ namespace Solravio.Hemlock.XamlDOM
 			Type spType = (Type)map[ tag ];
 			if( spType == null ) return null;
 			
-			return System.Activator.CreateInstance( (Type)map[ tag ] ) as Spec;
+			return System.Activator.CreateInstance( spType ) as Spec;
 		}
 	}
 }

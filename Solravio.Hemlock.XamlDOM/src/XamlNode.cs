@@ -185,12 +185,12 @@ namespace Solravio.Hemlock.XamlDOM
 		/// <summary>
 		/// "ID" is stored apart and never enters the attribute table; the match is case sensitive.
 		/// </summary>
-		public void SetAttribute( string name, string valu )
+		public void SetAttribute( string name, string value )
 		{
 			if( name.Equals( "ID" ) )
-				id = valu;
+				id = value;
 			else
-				attributes[ name ] = valu;
+				attributes[ name ] = value;
 		}
 		
 		public void AddSnippet( string snip )
@@ -225,7 +225,7 @@ namespace Solravio.Hemlock.XamlDOM
 			
 			foreach( string key in attributes.Keys )
 			{
-				ret += " " + key + "=\"" + (string)attributes[ key ] + "\"";
+				ret += " " + key + "=\"" + attributes[ key ] + "\"";
 			}
 			
 			// if we have no children (by default xaml has

@@ -292,7 +292,7 @@ namespace Solravio.Hemlock.XamlPE
                             else
                             {
                                 // Descending here...
-                                XamlNode top = rootNodes.Pop() as XamlNode;
+                                rootNodes.Pop();
 
                                 // "Stack" shouldn't exceed...
                                 if (rootNodes.Count != 0)

@@ -28,11 +28,9 @@ public class TypeMapGen
 			// current directory first; a file that is not an assembly throws and ends the run.
 			Assembly a = Assembly.LoadFile (Path.GetFullPath (name));
 			Type[] types = a.GetTypes ();
-            
-            		Type IComponent = typeof (System.ComponentModel.IComponent);
 
-			// The match is by the interface name ignoring case, not by the IComponent type above,
-			// so any interface named IComponent in any namespace qualifies.
+			// The match is by the interface name ignoring case, not by the IComponent type, so any
+			// interface named IComponent in any namespace qualifies.
 			foreach (Type t in types)
 				if (t.IsPublic && !t.IsAbstract && t.GetInterface("IComponent", true) != null)
 					typemap.AppendChild (CreateElement (t));

@@ -1,7 +1,7 @@
 // Stand-in for the Microsoft.JScript runtime, which no registry serves and Debian's Mono lacks.
-// It holds only the members that 005's HelloWorldJS.cs calls, and runs no script: the engine keeps
-// the assembly names it was created with, the namespaces imported, the package declared and a stack
-// of scope objects.
+// It holds only the members that HelloXamlWorld's HelloWorldJS.cs calls, and runs no script: the
+// engine keeps the assembly names it was created with, the namespaces imported, the package declared
+// and a stack of scope objects.
 using System.Collections;
 using System.Collections.Specialized;
 using Microsoft.JScript.Vsa;
